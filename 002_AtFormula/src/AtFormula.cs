@@ -6,7 +6,7 @@ using System.Reactive.Subjects;
 using System.Runtime.Serialization;
 using AtFormula.Interactions;
 using FirstFloor.ModernUI.Presentation;
-using Microsoft.Extensions.CommandLineUtils;
+using McMaster.Extensions.CommandLineUtils;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Converters;
 using Newtonsoft.Json.Serialization;

@@ -306,7 +306,8 @@ namespace AtFormula.Metadata {
     public enum InputType {
         Fixed = 1,
         UserInput,
-        FromEvent
+        FromEvent,
+        PropertyFocus
     }
 
     public enum DataType {

@@ -832,7 +832,7 @@ namespace AtFormula
             {
                 TableContents.Columns.ToList().ForEach(c =>
                 {
-                    c.InitialSort = c == TableContents.Columns.First() ? SortType.Ascending : SortType.None;
+                    c.InitialSort = c == TableContents.Columns.First() ? SortType.ascending : SortType.none;
                 });
             }
             // Widgets other than Cv3DView always save this flag as true.

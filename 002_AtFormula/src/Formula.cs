@@ -10,6 +10,7 @@ using Newtonsoft.Json;
 using Reactive.Bindings.Extensions;
 using AtFormula.Metadata;
 using AtFormula.Interactions;
+using AtFormula.Utilities;
 
 // Keep this file free of anything depending on GUI.
 

@@ -1,0 +1,14 @@
+namespace AtFormula
+{
+    public interface ITextFilterWidgetOption : IWidgetOption
+    {
+    }
+
+    public interface ITextWidgetOption : IWidgetOption
+    {
+    }
+
+    public interface ICvWidgetOption : IWidgetOption
+    {
+    }
+}
