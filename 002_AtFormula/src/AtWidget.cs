@@ -786,12 +786,6 @@ namespace AtFormula
                         break;
                     }
                 }
-                // This assumes CvStubContents already exists for a Cv3DView widget. The null check
-                // that creates it comes after this line.
-                if (ActualWidgetType.Cv3DView == Type)
-                {
-                    CvStubContents.IsShowPmiAtStartUpShown = true;
-                }
                 if (CvWidgetTypes.Contains(Type))
                 {
                     if (DataModelId == null)
@@ -809,6 +803,10 @@ namespace AtFormula
                     {
                         CvStubContents = new CvStubContents_();
                     }
+                }
+                if (ActualWidgetType.Cv3DView == Type)
+                {
+                    CvStubContents.IsShowPmiAtStartUpShown = true;
                 }
             }
 
