@@ -58,11 +58,12 @@ namespace AtFormula
         }
 
         /// <summary>
-        /// Remove the trigger actions whose trigger or target widget is gone
+        /// Remove the trigger actions whose trigger widget is gone, or whose target widget is gone
+        /// where the service has an output (or there is none); printViews and openURL have no target
         /// </summary>
         public void CleanUp()
         {
-            this.TriggerActions.Where(x => x.TriggerWidget == null || x.TargetWidget == null).ToList().ForEach(x =>
+            this.TriggerActions.Where(x => x.TriggerWidget == null || x.TargetWidget == null && (x.Service?.Output.Any() ?? true)).ToList().ForEach(x =>
             {
                 x.Dispose();
                 this.TriggerActions.Remove(x);

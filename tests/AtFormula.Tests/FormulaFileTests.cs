@@ -101,6 +101,9 @@ public class FormulaFileTests
         var orphanModel = new AtDataModel(formula.Metadata);
         var orphanAppearance = new AtAppearance(formula.Layout);
         var link = Widgets.Link(table, view);
+        var print = Widgets.Link(Widgets.Make(WidgetType.Button, "button", null), null);
+        print.Service = TriggerAction.GetService("printViews");
+        formula.Relation.TriggerActions.Add(new TriggerAction(new AtHandler { ServiceName = "printViews" })); // its trigger is gone
         var models = formula.Metadata.DataModels.Count;
         var appearances = formula.Layout.Appearances.Count;
 
@@ -111,7 +114,7 @@ public class FormulaFileTests
         Assert.DoesNotContain(orphanAppearance, formula.Layout.Appearances);
         Assert.Equal(models - 2, formula.Metadata.DataModels.Count);
         Assert.Equal(appearances - 2, formula.Layout.Appearances.Count);
-        Assert.Empty(formula.Relation.TriggerActions);
+        Assert.Equal(new[] { print }, formula.Relation.TriggerActions);
         Assert.NotNull(table.ReferDataModel());
     }
 }
