@@ -245,9 +245,15 @@ namespace AtFormula
                 set
                 {
                     // A null placeholder gives index 0 so the first assignment can go through the
-                    // compare-and-set below.
+                    // compare-and-set below. An empty filter already reads as null, so null leaves
+                    // it empty.
                     if (this.FilterStrings.Count == 0)
                     {
+                        if (value == null)
+                        {
+                            return;
+                        }
+
                         this.FilterStrings.Add(null);
                     }
 

@@ -160,9 +160,6 @@ namespace AtFormula
                     {
                         this.Id = this.MakeDataSourceID();
                     }
-                    // TypeChanged is raised here in addition to the one in the Type setter, so
-                    // subscribers get it twice per change.
-                    AtFormula._interaction.OnNext(new TypeChanged(this));
                 }).AddTo(this.CompositeDisposable);
         }
 

@@ -801,6 +801,8 @@ namespace AtFormula
         .Subscribe(_ =>
         {
           OnPropertyChanged("PropertyType");
+          OnPropertyChanged("PropertyKeyAsSystemProperty");
+          OnPropertyChanged("PropertyKeyAsUserProperty");
         })
         .AddTo(CompositeDisposable);
     }

@@ -554,7 +554,7 @@ namespace AtFormula
                 if (Service?.Name != "printViews") return; //対象のサービスが、Print Viewの場合のみ
                 // Same id means no change, and no notification is raised.
                 if (value?.Id == _handler.Inputs[0].WidgetId) return;
-                _handler.Inputs[0].WidgetId = value.Id;
+                _handler.Inputs[0].WidgetId = value?.Id;
                 OnPropertyChanged(nameof(Model3dWidget));
             }
         }
@@ -574,7 +574,7 @@ namespace AtFormula
             {
                 if (Service?.Name != "printViews") return; //対象のサービスが、Print Viewの場合のみ
                 if (value?.Id == _handler.Inputs[1].WidgetId) return;
-                _handler.Inputs[1].WidgetId = value.Id;
+                _handler.Inputs[1].WidgetId = value?.Id;
                 OnPropertyChanged(nameof(ViewCarouselWidget));
             }
         }

@@ -133,6 +133,11 @@ namespace Jp.Co.Elysium.InfiPoints.PtCsLib
             UseImage = new List<bool>();
 
             // 画像情報ファイルの読み込み
+            // A missing file, or one that is not a JSON object, returns false like an empty one.
+            if (!File.Exists(ImageInfoFile))
+            {
+                return false;
+            }
 
             using (StreamReader sr = File.OpenText(ImageInfoFile))
             {
@@ -141,10 +146,18 @@ namespace Jp.Co.Elysium.InfiPoints.PtCsLib
                     // The file is expected to be a JSON object keyed by image path, each value an
                     // object of boolean flags, for example {"a.jpg": {"flipY": true, "useImage":
                     // false}}. An empty object returns false.
-                    JObject imagesJson = (JObject)Newtonsoft.Json.Linq.JToken.ReadFrom(jtr);
+                    JObject imagesJson = null;
+                    try
+                    {
+                        imagesJson = Newtonsoft.Json.Linq.JToken.ReadFrom(jtr) as JObject;
+                    }
+                    catch (JsonReaderException)
+                    {
+                        // Text that is not JSON leaves imagesJson null.
+                    }
 
                     // 取得件数が0件なら画像が使われてないので処理終了
-                    if (imagesJson.Count < 1)
+                    if (imagesJson == null || imagesJson.Count < 1)
                     {
                         // 使用する画像が見つかりません。
                         return false;

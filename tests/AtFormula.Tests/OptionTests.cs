@@ -56,6 +56,8 @@ public class OptionTests
             contain.SetValue(filter, false);
         }
         Assert.Empty(filter.Filter.FilterStrings);
+        filter.Filter.FilterString = null;
+        Assert.Empty(filter.Filter.FilterStrings);
         filter.ContainDatum = true;
         filter.ContainOther = true;
 

@@ -118,6 +118,9 @@ public class TriggerActionTests
         Assert.False(other.MultiSelectable);
         Assert.Equal(new[] { "ELY_DPS_view", "ELY_DPS_chosen", null }, handler["inputs"].Select(x => (string)x["widgetId"]));
         Assert.Equal("SolidOutline", (string)handler["inputs"][2]["data"]);
+        print.Model3dWidget = null;
+        print.ViewCarouselWidget = null;
+        Assert.Equal(new string[] { null, null, null }, print.Handler.Inputs.Select(x => x.WidgetId));
         Assert.Equal("ELY_DPS_table", url.Handler.Inputs.Single().WidgetId);
         Assert.Equal("selectedCellValue", url.Handler.Inputs.Single().Property);
     }

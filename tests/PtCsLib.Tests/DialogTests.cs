@@ -152,8 +152,12 @@ public class DialogTests
 
         // Linux keeps the low byte of the exit code: -1000 is reported as 24.
         Assert.Equal(-1000 & 0xFF, run());
-        File.WriteAllText(Path.Combine(dir, "PtCsLib.ini"), "[ImageSelect]\nImageInfoFilePath=" + info + "\n");
-        Assert.Equal(-1000 & 0xFF, run());
+        File.WriteAllText(Path.Combine(dir, "list.json"), "[]");
+        foreach (var path in new[] { info, info + ".absent", Path.Combine(dir, "list.json") })
+        {
+            File.WriteAllText(Path.Combine(dir, "PtCsLib.ini"), "[ImageSelect]\nImageInfoFilePath=" + path + "\n");
+            Assert.Equal(-1000 & 0xFF, run());
+        }
     }
 
     [Fact]
