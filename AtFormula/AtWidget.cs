@@ -795,7 +795,7 @@ namespace AtFormula
                         var dataModel = new AtDataModel(AtFormula.Instance.Metadata)
                         {
                             Type = DataType.CvResult,
-                            DataSourceId = "ely_cv_result_source"
+                            DataSourceId = AtDataSource.CVResultDataSourceKey
                         };
                         DataModelId = dataModel.Id;
                     }

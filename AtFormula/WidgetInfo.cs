@@ -173,11 +173,11 @@ namespace AtFormula.Metadata
             // Sizes are in pixels and font sizes in points, as the inline notes mark.
             return new AtAppearance(AtFormula.Instance.Layout)
             {
-                NumberOfThumbnailsPerView = 5,
-                BorderThickness = 0, //[px]
-                BorderColor = "rgb(0,0,0)",
-                BackgroundColor = "rgb(222,222,226)",
-                ScrollBarSize = 9, //[px]
+                NumberOfThumbnailsPerView = AtAppearance.DefaultNumberOfThumbnailsPerView,
+                BorderThickness = AtAppearance.DefaultBorderThickness, //[px]
+                BorderColor = AtAppearance.DefaultBorderColor,
+                BackgroundColor = AtAppearance.DefaultViewCarouselBackgroundColor,
+                ScrollBarSize = AtAppearance.DefaultScrollBarSize, //[px]
             };
         }
     }
@@ -190,10 +190,10 @@ namespace AtFormula.Metadata
         {
             return new AtAppearance(AtFormula.Instance.Layout)
             {
-                FontSize = 7, //[pt]
-                BorderThickness = 0, //[px]
-                BorderColor = "rgb(0,0,0)",
-                BackgroundColor = "rgb(255,255,255)",
+                FontSize = AtAppearance.DefaultFontSize, //[pt]
+                BorderThickness = AtAppearance.DefaultBorderThickness, //[px]
+                BorderColor = AtAppearance.DefaultBorderColor,
+                BackgroundColor = AtAppearance.DefaultBackgroundColor,
             };
         }
     }
@@ -209,17 +209,17 @@ namespace AtFormula.Metadata
         {
             return new AtAppearance(AtFormula.Instance.Layout)
             {
-                FontSize = 7, //[pt]
-                TextColor = "rgb(64,64,64)",
-                RowCount = 6,
-                BorderThickness = 0, //[px]
-                BorderColor = "rgb(0,0,0)",
-                BackgroundColor = "rgb(230,230,236)",
-                BackgroundColor2 = "rgb(224,224,230)",
+                FontSize = AtAppearance.DefaultFontSize, //[pt]
+                TextColor = AtAppearance.DefaultTextColor,
+                RowCount = AtAppearance.DefaultRowCount,
+                BorderThickness = AtAppearance.DefaultBorderThickness, //[px]
+                BorderColor = AtAppearance.DefaultBorderColor,
+                BackgroundColor = AtAppearance.DefaultTableBackgroundColor,
+                BackgroundColor2 = AtAppearance.DefaultTableBackgroundColor2,
                 TextAlignment = TextAlignmentType.Left,
                 TextCase = TextCaseType.Asis,
-                HighlightColor = "rgb(58,161,201)",
-                ScrollBarSize = 9, //[px]
+                HighlightColor = AtAppearance.DefaultHighlightColor,
+                ScrollBarSize = AtAppearance.DefaultScrollBarSize, //[px]
             };
         }
         /// <summary>
@@ -230,9 +230,9 @@ namespace AtFormula.Metadata
         {
             return new AtAppearance(AtFormula.Instance.Layout)
             {
-                FontSize = 9, //[pt]
-                TextColor = "rgb(255,255,255)",
-                BackgroundColor = "rgb(0,93,130)",
+                FontSize = AtAppearance.DefaultTableHeaderFontSize, //[pt]
+                TextColor = AtAppearance.DefaultTableHeaderTextColor,
+                BackgroundColor = AtAppearance.DefaultTableHeaderBackgroundColor,
                 TextAlignment = TextAlignmentType.Left,
                 TextCase = TextCaseType.Asis,
             };
@@ -266,12 +266,12 @@ namespace AtFormula.Metadata
         {
             return new AtAppearance(AtFormula.Instance.Layout)
             {
-                FontSize = 7, //[pt]
-                TextColor = "rgb(64,64,64)",
+                FontSize = AtAppearance.DefaultFontSize, //[pt]
+                TextColor = AtAppearance.DefaultTextColor,
                 MultiLine = MultiLine.Disabled,
-                BorderThickness = 0, //[px]
-                BorderColor = "rgb(0,0,0)",
-                BackgroundColor = "rgb(255,255,255)",
+                BorderThickness = AtAppearance.DefaultBorderThickness, //[px]
+                BorderColor = AtAppearance.DefaultBorderColor,
+                BackgroundColor = AtAppearance.DefaultBackgroundColor,
                 TextAlignment = TextAlignmentType.Left,
                 TextCase = TextCaseType.Asis,
             };
@@ -286,11 +286,11 @@ namespace AtFormula.Metadata
         {
             return new AtAppearance(AtFormula.Instance.Layout)
             {
-                FontSize = 7, //[pt]
-                TextColor = "rgb(64,64,64)",
-                BorderThickness = 0.5, //[px]
-                BorderColor = "rgb(0,0,0)",
-                BackgroundColor = "rgb(192,192,192)",
+                FontSize = AtAppearance.DefaultFontSize, //[pt]
+                TextColor = AtAppearance.DefaultTextColor,
+                BorderThickness = AtAppearance.DefaultButtonBorderThickness, //[px]
+                BorderColor = AtAppearance.DefaultBorderColor,
+                BackgroundColor = AtAppearance.DefaultButtonBackgroundColor,
             };
         }
     }
