@@ -76,10 +76,10 @@ namespace AtFormula.Metadata
 
             // The listener is not returned. It is expected to register itself with the handler
             // through its constructor.
-            AtHandler listener = new AtHandler.Listener(handler);
+            var listener = new AtHandler.Listener(handler);
             listener.WidgetId = widget?.Id;
-            (listener as AtHandler.Listener).Method = Name;
-            (listener as AtHandler.Listener).Arguments = arguments;
+            listener.Method = Name;
+            listener.Arguments = arguments;
         }
 
     }
@@ -96,16 +96,16 @@ namespace AtFormula.Metadata
         {
             // As with the listener, the trigger is used only for what its constructor does with
             // the handler.
-            AtHandler trigger = new AtHandler.Trigger(handler);
+            var trigger = new AtHandler.Trigger(handler);
             trigger.WidgetId = widget?.Id;
-            (trigger as AtHandler.Trigger).Event = Name;
+            trigger.Event = Name;
         }
         public void SetInput(AtHandler handler, AtWidget widget)
         {
-            AtHandler input = new AtHandler.Input(handler);
+            var input = new AtHandler.Input(handler);
             input.WidgetId = widget?.Id;
-            (input as AtHandler.Input).Property = EventArg.Property;
-            (input as AtHandler.Input).ObjectKey = EventArg.ObjectKey;
+            input.Property = EventArg.Property;
+            input.ObjectKey = EventArg.ObjectKey;
         }
     }
 
