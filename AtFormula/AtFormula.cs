@@ -82,9 +82,7 @@ namespace AtFormula
             // Enums are written by name, so reordering enum members does not change saved files.
             settings.Converters.Add(new StringEnumConverter());
 
-            var to = new TopObject { Formula = this };
-            var text = JsonConvert.SerializeObject(to, settings);
-            return text;
+            return JsonConvert.SerializeObject(new TopObject { Formula = this }, settings);
         }
 
         /// <summary>
@@ -97,11 +95,11 @@ namespace AtFormula
         {
             // All carousels are made single selectable, then those used by printViews are set back
             // to multi-selectable; the order matters.
-            Instance.Layout.Widgets.ToList().ForEach(widgets =>
+            Instance.Layout.Widgets.ToList().ForEach(widget =>
             {
-                if (widgets.Type == ActualWidgetType.Carousel)
+                if (widget.Type == ActualWidgetType.Carousel)
                 {
-                    widgets.MultiSelectable = false;
+                    widget.MultiSelectable = false;
                 }
             });
 

@@ -277,8 +277,7 @@ namespace AtFormula
         var oldDataSource = dataModel.DataSource;
 
         // Assign only accepted DataSource Type
-        var result = Info.DataSourceTypes.Any(x => x == value?.Type);
-        if (result)
+        if (Info.DataSourceTypes.Any(x => x == value?.Type))
         {
           dataModel.DataSource = value;
         }
@@ -337,7 +336,7 @@ namespace AtFormula
     /// </summary>
     public void AddColumn()
     {
-      var column = new AtWidget.Column(Widget.TableContents);
+      new AtWidget.Column(Widget.TableContents);
     }
 
     public void DeleteColumn(AtWidget.Column column)
@@ -396,8 +395,7 @@ namespace AtFormula
   {
     public TextWidgetOption(AtWidget widget) : base(widget)
     {
-      var textContents = widget.TextContents ?? new AtWidget.TextContents_() { Editable = false };
-      TextContents = textContents;
+      TextContents = widget.TextContents ?? new AtWidget.TextContents_() { Editable = false };
       widget.TextContents = TextContents;
     }
 
@@ -414,8 +412,7 @@ namespace AtFormula
   {
     public Model3dOption(AtWidget widget) : base(widget)
     {
-      var model3dContents = widget.Model3dContents ?? new AtWidget.Model3dContents_() { ShowPmi = true, DefaultViewType = DefaultViewTypeOption.FirstViewByName };
-      Model3dContents = model3dContents;
+      Model3dContents = widget.Model3dContents ?? new AtWidget.Model3dContents_() { ShowPmi = true, DefaultViewType = DefaultViewTypeOption.FirstViewByName };
       widget.Model3dContents = Model3dContents;
     }
 
@@ -444,8 +441,7 @@ namespace AtFormula
 
     public ButtonOption(AtWidget widget) : base(widget)
     {
-      var buttonContents = widget.ButtonContents ?? new AtWidget.ButtonContents_();
-      ButtonContents = buttonContents;
+      ButtonContents = widget.ButtonContents ?? new AtWidget.ButtonContents_();
       widget.ButtonContents = ButtonContents;
       // A label is filled in only when missing, so an empty string entered by the user is kept.
       if (ButtonContents.ButtonLabel == null)
@@ -747,14 +743,14 @@ namespace AtFormula
       // Add default key/value columns
       if (KeyColumn == null)
       {
-        var column = new AtWidget.Column(widget.TableContents)
+        new AtWidget.Column(widget.TableContents)
         {
           ObjectKey = KeyColumnObjectKey
         };
       }
       if (ValueColumn == null)
       {
-        var column = new AtWidget.Column(widget.TableContents)
+        new AtWidget.Column(widget.TableContents)
         {
           ObjectKey = ValueColumnObjectKey
         };

@@ -927,7 +927,7 @@ namespace AtFormula
         }
 
 
-        public ObservableCollection<AtWidget.Column> AllColumns => ((TargetWidget?.Option) as ITableWidgetOption)?.Columns;
+        public ObservableCollection<AtWidget.Column> AllColumns => (TargetWidget?.Option as ITableWidgetOption)?.Columns;
 
         /// <summary>
         /// プロパティキーを取得する
