@@ -27,7 +27,7 @@ namespace AtFormula.Metadata
             { DataType.MultiLineText, typeof(_MultiLineTextClass) },
             { DataType.AliasPath, typeof(_AliasPathClass) },
             { DataType.Object,   typeof(_ObjectClass) },
-            { DataType.PMIObject,   typeof(_PMIeObjectClass) },
+            { DataType.PMIObject,   typeof(_PMIObjectClass) },
             { DataType.ModelViewObject,   typeof(_ModelViewObjectClass) },
             { DataType.PrimitiveValueObject,   typeof(_PrimitiveValueObjectClass) },
             { DataType.ObjectOfUserAttrs,   typeof(_ObjectOfUserAttrsClass) },
@@ -49,7 +49,7 @@ namespace AtFormula.Metadata
         class _MultiLineTextClass : _StringClass { }
         class _AliasPathClass : _StringClass { }
         class _ObjectClass : _ValueTypeClass { }
-        class _PMIeObjectClass : _ObjectClass { }
+        class _PMIObjectClass : _ObjectClass { }
         class _PrimitiveValueObjectClass : _ObjectClass { }
         class _ObjectOfUserAttrsClass : _ObjectClass { }
         class _ArrayClass : _ValueTypeClass { }
