@@ -149,7 +149,7 @@ namespace Jp.Co.Elysium.InfiPoints.PtCsLib
                     JObject imagesJson = null;
                     try
                     {
-                        imagesJson = Newtonsoft.Json.Linq.JToken.ReadFrom(jtr) as JObject;
+                        imagesJson = JToken.ReadFrom(jtr) as JObject;
                     }
                     catch (JsonReaderException)
                     {
@@ -276,8 +276,7 @@ namespace Jp.Co.Elysium.InfiPoints.PtCsLib
             if (listView_SelectImage.SelectedIndices.Count > 0)
             {
                 int index = listView_SelectImage.SelectedIndices[0];
-                Image img = LoadedImages[index];
-                pictureBox_SelectedImage.Image = img;
+                pictureBox_SelectedImage.Image = LoadedImages[index];
                 // The index must be updated before UpdateWindowState. Otherwise setting the
                 // checkbox would write the new image's flag into the old index through
                 // CheckedChanged.
@@ -297,8 +296,7 @@ namespace Jp.Co.Elysium.InfiPoints.PtCsLib
             if (SelectedImageIndex > 0)
             {
                 SelectedImageIndex--;
-                Image img = LoadedImages[SelectedImageIndex];
-                pictureBox_SelectedImage.Image = img;
+                pictureBox_SelectedImage.Image = LoadedImages[SelectedImageIndex];
                 SelectTheClickedItem(listView_SelectImage, SelectedImageIndex); //前の画像に移ったらlistview上の画像をアクティブにする
 
                 UpdateWindowState();
@@ -315,8 +313,7 @@ namespace Jp.Co.Elysium.InfiPoints.PtCsLib
             if (SelectedImageIndex < LoadedImages.Count - 1)
             {
                 SelectedImageIndex++;
-                Image img = LoadedImages[SelectedImageIndex];
-                pictureBox_SelectedImage.Image = img;
+                pictureBox_SelectedImage.Image = LoadedImages[SelectedImageIndex];
                 SelectTheClickedItem(listView_SelectImage, SelectedImageIndex);//次の画像に移ったらlistview上の画像をアクティブにする
 
                 UpdateWindowState();
